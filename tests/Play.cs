@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -8,6 +9,20 @@ using Xunit;
 /// <summary>Runs the game through the host, as a user would: a fresh start, then commands.</summary>
 static class Play
 {
+	/// <summary>A fresh start of the program in English.</summary>
+	public static void Start()
+	{
+		CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
+		Host.Start();
+	}
+
+	/// <summary>Saved gold and rubies, as a test's own PlayerPrefs give them.</summary>
+	public static void Wallet(int gold, int rubies)
+	{
+		GameManager.Instance().goldCount = gold;
+		GameManager.Instance().rubyCount = rubies;
+	}
+
 	public static string Run(params string[] commands)
 	{
 		StringWriter output = new StringWriter();

@@ -18,6 +18,7 @@ namespace UnityEngine
 		internal static Vector3 mouse;
 		internal static KeyCode keyUp;
 		internal static string pendingScene;
+		internal static int pendingFrame;
 		internal static AsyncOperation pendingLoad;
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -120,7 +121,7 @@ namespace UnityEngine
 				if (d.Value <= Time.now) { destroys.Remove(d); DestroyNow(d.Key); }
 			objects.RemoveAll(o => o.destroyed);
 			keyUp = KeyCode.None;
-			if (pendingScene != null)
+			if (pendingScene != null && frame >= pendingFrame)
 			{
 				string name = pendingScene;
 				pendingScene = null;

@@ -15,10 +15,12 @@ namespace UnityEngine
 			get { return CultureInfo.CurrentCulture.TwoLetterISOLanguageName == "ko" ? SystemLanguage.Korean : SystemLanguage.English; }
 		}
 		public static string loadedLevelName { get; internal set; }
-		public static void LoadLevel(string name) { EngineHost.pendingScene = name; }
+		// The scene loads at the end of this frame; an asynchronous load, at the end of the next one.
+		public static void LoadLevel(string name) { EngineHost.pendingScene = name; EngineHost.pendingFrame = EngineHost.frame; }
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			LoadLevel(name);
+			EngineHost.pendingFrame++;
 			return EngineHost.pendingLoad = new AsyncOperation();
 		}
 		public static void Quit() { EngineHost.quit = true; }
