@@ -46,9 +46,9 @@ public static class Host
 				case "swap": Swap(Number(args[1]), Number(args[2]), Number(args[3]), Number(args[4]), output); return;
 				case "touch": Swap(Number(args[1]), Number(args[2]), Number(args[1]), Number(args[2]), output); return;
 				case "wait": Wait(float.Parse(args[1], CultureInfo.InvariantCulture)); return;
-				case "key": EngineHost.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), args[1])); EngineHost.Frame(FrameTime); return;
-				case "pause": EngineHost.ApplicationPause(true); EngineHost.Frame(FrameTime); return;
-				case "resume": EngineHost.ApplicationPause(false); EngineHost.Frame(FrameTime); return;
+				case "key": EngineHost.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), args[1])); Wait(0.5f); return;
+				case "pause": EngineHost.ApplicationPause(true); Wait(0.5f); return;
+				case "resume": EngineHost.ApplicationPause(false); Wait(0.5f); return;
 				case "show":
 					foreach (GameObject go in args.Length > 1 ? Objects(args[1]).Take(1) : EngineHost.Roots()) Show(go, "", output);
 					return;

@@ -100,7 +100,10 @@ public class GameManager : MonoBehaviour {
 				if( !gamescene._pause.activeInHierarchy  && !gamescene._result.activeInHierarchy )
 					gamescene.pauseClick (null);
 				else
+				{
+					Time.timeScale = 1;
 					Application.LoadLevel ("Shop");
+				}
 			} else {
 				Application.Quit ();
 			}
