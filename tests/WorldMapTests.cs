@@ -3,9 +3,12 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class WorldMapTests
+public class WorldMapTests : System.IDisposable
 {
 	public WorldMapTests() { Play.Start(); }
+
+	// No script threw along the way.
+	public void Dispose() { Assert.Equal(0, EngineHost.errors); }
 
 	[Fact]
 	public void StartLoadsProgressTextsAndIntroMusic()
@@ -15,7 +18,6 @@ public class WorldMapTests
 		Assert.Equal("Not enough gold. Go to the gold shop?", manager.getText("No_gold", "English"));
 		Assert.Equal("Sounds/bgm_intro", manager.BgAudio.clip.name);
 		Assert.True(manager.BgAudio.isPlaying);
-		Assert.Equal(0, EngineHost.errors);
 	}
 
 	[Fact]
@@ -216,6 +218,5 @@ public class WorldMapTests
 		Play.Run("wait 0.1");
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(Play.Active("GameScene"));
-		Assert.Equal(0, EngineHost.errors);
 	}
 }
