@@ -83,6 +83,7 @@ public class BattleTests : System.IDisposable
 		Play.Run("wait 3");
 		Assert.True(game.GameScore >= 300 + 500 + 400);
 		Assert.True(npc.HP < npc.MaxHP - 7 * game.pcControl.AttackPower + 3 * npc.HillPower);
+		Play.Run("wait 3");
 		Assert.True(Tiles().All(t => t.cell.cellType > 0));
 		Assert.False(HasMatch());
 	}

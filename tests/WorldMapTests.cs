@@ -188,6 +188,11 @@ public class WorldMapTests : System.IDisposable
 		Assert.False(Play.Active("Waiting"));
 		Play.Run("tap ruby2/Buy", "wait 1");
 		Assert.Equal(32, GameManager.Instance().rubyCount);
+
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ko-KR");
+		Play.Run("tap GoldTap", "tap RubyTap");
+		Assert.Equal("16,500", Play.Text("ruby4/price"));
+		Assert.Equal("won", Host.Objects("ruby4/dollar").First().GetComponent<UI2DSprite>().sprite2D.name);
 	}
 
 	[Fact]
