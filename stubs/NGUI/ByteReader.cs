@@ -25,15 +25,7 @@ public class ByteReader
     readonly string mText;
     int mPos;
 
-    public ByteReader(TextAsset asset)
-    {
-        string s = null;
-        if (asset != null) s = asset.text;
-        if (s == null && asset != null && asset.bytes != null) s = Encoding.UTF8.GetString(asset.bytes);
-        s = s ?? "";
-        if (s.Length > 0 && s[0] == '\uFEFF') s = s.Substring(1);
-        mText = s;
-    }
+    public ByteReader(TextAsset asset) { mText = asset.text; }
 
     // One CSV record per call; null at the end. Quoted fields may hold commas, line breaks and "".
     public BetterList<string> ReadCSV()

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name; }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float delay) { if (obj) EngineHost.DestroyLater(obj, delay); }
@@ -95,7 +94,6 @@ namespace UnityEngine
 			components.Add(transform);
 			EngineHost.objects.Add(this);
 		}
-		public GameObject() : this("New Game Object") { }
 
 		public bool activeInHierarchy
 		{

@@ -123,7 +123,7 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		Material ownMaterial;
-		public Material material { get { return ownMaterial ?? (ownMaterial = new Material()); } set { ownMaterial = value; } }
+		public Material material { get { return ownMaterial ?? (ownMaterial = new Material()); } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 		internal override void OnCloned() { ownMaterial = null; }
 	}
@@ -141,7 +141,6 @@ namespace UnityEngine
 	{
 		public string text { get; private set; }
 		public TextAsset(string text) { this.text = text; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public class Shader : Object
