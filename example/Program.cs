@@ -42,7 +42,7 @@ public static class Host
 		{
 			switch (args[0])
 			{
-				case "tap": Tap(args[1], output); return;
+				case "tap": Tap(string.Join(" ", args.Skip(1)), output); return;
 				case "swap": Swap(Number(args[1]), Number(args[2]), Number(args[3]), Number(args[4]), output); return;
 				case "touch": Swap(Number(args[1]), Number(args[2]), Number(args[1]), Number(args[2]), output); return;
 				case "wait": Wait(float.Parse(args[1], CultureInfo.InvariantCulture)); return;
@@ -50,7 +50,9 @@ public static class Host
 				case "pause": EngineHost.ApplicationPause(true); Wait(0.5f); return;
 				case "resume": EngineHost.ApplicationPause(false); Wait(0.5f); return;
 				case "show":
-					foreach (GameObject go in args.Length > 1 ? Objects(args[1]).Take(1) : EngineHost.Roots()) Show(go, "", output);
+					GameObject[] shown = (args.Length > 1 ? Objects(string.Join(" ", args.Skip(1))).Take(1) : EngineHost.Roots()).ToArray();
+					foreach (GameObject go in shown) Show(go, "", output);
+					if (shown.Length == 0) output.WriteLine("no active object at " + string.Join(" ", args.Skip(1)));
 					return;
 				case "board": Board(output); return;
 			}
