@@ -35,23 +35,21 @@ public static class Scenes
 		return go;
 	}
 
-	// A button as NGUIBtn wires it in the inspector: a sprite that sends message to target.
-	static GameObject Button(string name, Transform parent, GameObject target, string message, float x = 0, float y = 0)
+	// A button as the inspector wires it: a sprite whose NGUIBtn (or, the other kind, SendClickEvent)
+	// sends message to target.
+	static GameObject Button(string name, Transform parent, GameObject target, string message, float x = 0, float y = 0, bool clickEvent = false)
 	{
 		GameObject go = Sprite2D(name, parent, x, y);
+		if (clickEvent)
+		{
+			SendClickEvent click = go.AddComponent<SendClickEvent>();
+			click.target = target;
+			click.message = message;
+			return go;
+		}
 		NGUIBtn btn = go.AddComponent<NGUIBtn>();
 		btn.target = target;
 		btn.message = message;
-		return go;
-	}
-
-	// The other kind of button, SendClickEvent.
-	static GameObject ClickButton(string name, Transform parent, GameObject target, string message, float x = 0, float y = 0)
-	{
-		GameObject go = Sprite2D(name, parent, x, y);
-		SendClickEvent click = go.AddComponent<SendClickEvent>();
-		click.target = target;
-		click.message = message;
 		return go;
 	}
 
@@ -299,12 +297,12 @@ public static class Scenes
 		Transform intro = Node("Intro", ui).transform;
 		game.stagenum = Label("StageNum", intro);
 		Sprite2D("VS", ui, 0, 200).AddComponent<Shaker>();
-		ClickButton("TouchToStart", ui, sceneObject, "StartGame", 0, -400);
+		Button("TouchToStart", ui, sceneObject, "StartGame", 0, -400, true);
 
 		GameObject pause = game._pause = Node("Pause_Popup", ui, 0, 0, false);
 		Sprite2D("darkbg", pause.transform).AddComponent<SpongeBg>();
 		foreach (string name in new string[] { "pause_but_home", "pause_but_restart", "pause_but_resume" })
-			ClickButton(name, pause.transform, sceneObject, "PauseCallback");
+			Button(name, pause.transform, sceneObject, "PauseCallback", 0, 0, true);
 
 		GameObject resultPanel = game._result = Node("Result", ui, 0, 0, false);
 		Result result = resultPanel.AddComponent<Result>();
