@@ -152,19 +152,17 @@ namespace UnityEngine
 			return null;
 		}
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true, options); }
+		public void SendMessage(string methodName, object value) { Send(methodName, value, true, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { Send(methodName, null, false, options); }
+
+		void Send(string methodName, object value, bool hasValue, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) received |= EngineHost.Call(c, methodName, value, true);
+				if (c is MonoBehaviour && !c.destroyed) received |= EngineHost.Call(c, methodName, value, hasValue);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-		}
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) EngineHost.Call(c, methodName, null, false);
 		}
 	}
 
