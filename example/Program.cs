@@ -96,16 +96,19 @@ public static class Host
 		Wait(0.5f);
 	}
 
-	static MatchItem Tile(int x, int y)
+	static MatchItem[] Tiles()
 	{
 		return EngineHost.Roots().SelectMany(Tree).Where(go => go.activeInHierarchy)
-			.Select(go => go.GetComponent<MatchItem>()).FirstOrDefault(m => m != null && m.point.x == x && m.point.y == y);
+			.Select(go => go.GetComponent<MatchItem>()).Where(m => m != null).ToArray();
 	}
+
+	static MatchItem Tile(MatchItem[] tiles, int x, int y) { return tiles.FirstOrDefault(m => m.point.x == x && m.point.y == y); }
 
 	// Presses the mouse on one tile, drags it onto another and lets go.
 	static void Swap(int x1, int y1, int x2, int y2, TextWriter output)
 	{
-		MatchItem from = Tile(x1, y1), to = Tile(x2, y2);
+		MatchItem[] tiles = Tiles();
+		MatchItem from = Tile(tiles, x1, y1), to = Tile(tiles, x2, y2);
 		if (from == null || to == null)
 		{
 			output.WriteLine("no board tile at " + (from == null ? x1 + " " + y1 : x2 + " " + y2));
@@ -138,12 +141,13 @@ public static class Host
 
 	static void Board(TextWriter output)
 	{
-		if (Tile(0, 0) == null)
+		MatchItem[] tiles = Tiles();
+		if (tiles.Length == 0)
 		{
 			output.WriteLine("no board");
 			return;
 		}
 		for (int y = 0; y < 6; y++)
-			output.WriteLine(string.Join(" ", Enumerable.Range(0, 7).Select(x => Tile(x, y).cell.cellType)));
+			output.WriteLine(string.Join(" ", Enumerable.Range(0, 7).Select(x => Tile(tiles, x, y).cell.cellType)));
 	}
 }
