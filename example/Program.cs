@@ -13,13 +13,14 @@ public static class Host
 
 	public static void Main()
 	{
+		EngineHost.prefsFile = Path.GetFullPath("PlayerPrefs.txt");
 		Start();
 		string line;
 		while (!EngineHost.quit && (line = Console.ReadLine()) != null)
 			Run(line, Console.Out);
 	}
 
-	/// <summary>A fresh start: no objects, no saved progress, the Shop scene loaded.</summary>
+	/// <summary>A fresh start: no objects, the saved progress read again, the Shop scene loaded.</summary>
 	public static void Start()
 	{
 		EngineHost.Reset();

@@ -18,6 +18,25 @@ public class WorldMapTests : System.IDisposable
 		Assert.Equal("Not enough gold. Go to the gold shop?", manager.getText("No_gold", "English"));
 		Assert.Equal("Sounds/bgm_intro", manager.BgAudio.clip.name);
 		Assert.True(manager.BgAudio.isPlaying);
+
+		// Progress saved in one start of the program is what the next start loads.
+		string folder = Directory.CreateTempSubdirectory().FullName;
+		EngineHost.prefsFile = Path.Combine(folder, "PlayerPrefs.txt");
+		try
+		{
+			Play.Start();
+			PlayerPrefs.SetInt("goldCount", 120);
+			PlayerPrefs.SetInt("HighStage", 2);
+			Play.Start();
+			Assert.Equal(new[] { 120, 2 }, new[] { GameManager.Instance().goldCount, GameManager.Instance().HighStage });
+			Play.Run("tap StageBtn2", "wait 1");
+			Assert.Equal("2", Play.Text("StagePopup/Child/Num"));
+		}
+		finally
+		{
+			EngineHost.prefsFile = null;
+			Directory.Delete(folder, true);
+		}
 	}
 
 	[Fact]

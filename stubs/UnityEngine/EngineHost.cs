@@ -33,6 +33,8 @@ namespace UnityEngine
 		public static bool quit { get; internal set; }
 		/// <summary>How many exceptions the scripts have thrown (each is printed, as Unity logs them).</summary>
 		public static int errors { get; private set; }
+		/// <summary>The file that keeps PlayerPrefs between starts; none (null): kept in memory only.</summary>
+		public static string prefsFile;
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 
@@ -131,7 +133,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Forgets every object, routine, saved pref and time: a new start of the program.</summary>
+		/// <summary>Forgets every object, routine and time, and reads the saved prefs again: a new start of the program.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) DestroyNow(go);
@@ -139,7 +141,7 @@ namespace UnityEngine
 			frame = 0; Time.now = 0; Time.timeScale = 1; quit = false; errors = 0;
 			pendingScene = null; pendingLoad = null; mouseDown = mouseWasDown = false; mouseTarget = null;
 			nextKey = keyUp = KeyCode.None;
-			PlayerPrefs.DeleteAll();
+			PlayerPrefs.Load();
 		}
 
 		internal static IEnumerable<GameObject> Live() { return objects.Where(o => !o.destroyed && !o.prefab).ToArray(); }

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -68,8 +69,20 @@ namespace UnityEngine
 		static Dictionary<string, int> ints = new Dictionary<string, int>();
 		public static int GetInt(string key, int defaultValue) { int v; return ints.TryGetValue(key, out v) ? v : defaultValue; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static void SetInt(string key, int value) { ints[key] = value; }
-		public static void DeleteAll() { ints.Clear(); }
+		// Each change is written to the host's EngineHost.prefsFile, one "key value" a line, when it names one.
+		public static void SetInt(string key, int value)
+		{
+			ints[key] = value;
+			if (EngineHost.prefsFile != null) File.WriteAllLines(EngineHost.prefsFile, ints.Select(p => p.Key + " " + p.Value.ToString(CultureInfo.InvariantCulture)));
+		}
+		// At a start: what the file holds, else nothing saved.
+		internal static void Load()
+		{
+			ints.Clear();
+			if (EngineHost.prefsFile == null || !File.Exists(EngineHost.prefsFile)) return;
+			foreach (string[] pair in File.ReadAllLines(EngineHost.prefsFile).Select(l => l.Split(' ')))
+				ints[pair[0]] = int.Parse(pair[1], CultureInfo.InvariantCulture);
+		}
 	}
 
 	public static class Debug
