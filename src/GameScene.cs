@@ -790,6 +790,7 @@ public class GameScene : MonoBehaviour
 					// For example, 3 combos give 200 * 8 = 1600.
 					GameScore += 200 * (int)Mathf.Pow(2, ComboCount);
 					ComboCount = 0;
+					ScoreNum.GetComponent<IncreasingNum>().SetNum(GameScore);
 				}
                 ReadyGameTurn();
             }
@@ -810,9 +811,10 @@ public class GameScene : MonoBehaviour
             curTile = tileBoard;
 			curTile.Select(true);
 			// When power-up 1 is armed, the next touched tile picks the type to clear, and the
-			// power-up is then disarmed.
+			// power-up is then disarmed. isDoing blocks input until the clear and refill end.
 			if(zeus_Down==true)
 			{
+				isDoing = true;
 				StartCoroutine(DestroyItems(.2f, tileBoard.cell.cellType));
 				mouseDown = zeus_Down = false;
 			}
@@ -1066,9 +1068,8 @@ public class GameScene : MonoBehaviour
 		}
 		else
 		{
-			// When the app comes back, any half-finished selection is dropped and input is opened
-			// again.
-			isDoing = false;
+			// When the app comes back, any half-finished selection is dropped. Input stays as the
+			// turn left it: ReadyGameTurn opens it.
 			if(curTile != null)
 			{
 				curTile.Select(false);

@@ -62,8 +62,7 @@ public class MatchItem : MonoBehaviour {
             var parms = new Holoville.HOTween.TweenParms().Prop("localScale", new Vector3(100f, 100f, 1)).Ease(Holoville.HOTween.EaseType.Linear);
             seq.Append(Holoville.HOTween.HOTween.To(transform, 0.1f, parms));
 
-            var parms1 = new Holoville.HOTween.TweenParms().Prop("z", 0f);
-            seq.Append(Holoville.HOTween.HOTween.To(transform.localPosition, 0.001f, parms1));
+            seq.AppendCallback(() => transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, 0));
 
             seq.Play();
         }

@@ -155,10 +155,9 @@ public class Result : MonoBehaviour {
 	}
 	void gotoNext(GameObject obj)
 	{
-		// The stage increments even when loading is already active, so repeated taps can skip
-		// stages.
-		GameManager.Instance().CurrentStage ++;  //++은 변수값을 1 증가시키는 것이다. 즉, 다음 스테이지로 가는 것이다.
+		// The active loading object guards against a second tap skipping a stage.
 		if(!loading.activeInHierarchy){
+			GameManager.Instance().CurrentStage ++;  //++은 변수값을 1 증가시키는 것이다. 즉, 다음 스테이지로 가는 것이다.
 			GameManager.Instance().NextScene = "Game"; //다음 스테이지는 마찬가지로 게임입니다.
 			loading.SetActive(true);
 		}

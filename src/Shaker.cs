@@ -14,8 +14,8 @@ public class Shaker : MonoBehaviour {
 		}
 
 		{
-		// Rocks between the current rotation and a 1-degree Z tilt, over the same period.
-		Quaternion rotation = Quaternion.Euler(0, 0, 1);
+		// Rocks between the current rotation and a 1-degree Z tilt of it, over the same period.
+		Quaternion rotation = transform.rotation * Quaternion.Euler(0, 0, 1);
 		Holoville.HOTween.TweenParms parms = new Holoville.HOTween.TweenParms().Prop("rotation", rotation).Ease(Holoville.HOTween.EaseType.Linear).Loops(-1, Holoville.HOTween.LoopType.Yoyo);
 		Holoville.HOTween.HOTween.To(transform, time, parms);
 		}

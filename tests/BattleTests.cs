@@ -68,7 +68,10 @@ public class BattleTests : System.IDisposable
 	{
 		GameScene game = Battle(Planted);
 		NpcControl npc = game.npcControl;
-		Play.Run("wait 1.5", "swap 0 0 2 0", "wait 1");
+		Transform touched = Tiles().First(t => t.point.x == 3 && t.point.y == 0).transform;
+		Play.Run("wait 1.5", "touch 3 0", "wait 0.3");
+		Assert.Equal(0, touched.localPosition.z);
+		Play.Run("swap 0 0 2 0", "wait 1");
 		Assert.Equal(new[] { 1, 3 }, new[] { Cell(0, 0), Cell(2, 0) });
 		Play.Run("swap 4 0 5 0", "wait 1");
 		Assert.Equal(new[] { 5, 6 }, new[] { Cell(4, 0), Cell(5, 0) });
@@ -138,7 +141,9 @@ public class BattleTests : System.IDisposable
 		Play.Run("wait 1.5", "tap Active1");
 		Assert.False(Play.Active("Active1"));
 		Assert.Equal(0, PlayerPrefs.GetInt("Item1"));
-		Play.Run("touch 1 3", "wait 0.3");
+		Play.Run("touch 1 3", "swap 5 0 6 0");
+		Assert.Equal(new[] { 6, 1 }, new[] { Cell(5, 0), Cell(6, 0) });
+		Play.Run("wait 0.1");
 		Assert.Equal(10 * 3, game.GameScore);
 		Assert.True(Tiles().Where(t => t.cell.cellType == 0).Select(t => t.point.x + "," + t.point.y).OrderBy(p => p).SequenceEqual(new[] { "0,3", "1,3", "2,4" }));
 
@@ -161,7 +166,9 @@ public class BattleTests : System.IDisposable
 	[Fact]
 	public void PauseStopsTimeUntilResumeAndRestartsOrGoesHome()
 	{
-		GameScene game = Battle();
+		GameScene game = Battle(Planted);
+		Play.Run("wait 1.5", "swap 2 3 2 4", "pause", "resume", "tap pause_but_resume", "swap 4 0 5 0");
+		Assert.Equal(new[] { 5, 6 }, new[] { Cell(4, 0), Cell(5, 0) });
 		foreach (string pause in new[] { "tap Pause", "key Escape", "pause" })
 		{
 			Play.Run(pause);
@@ -205,6 +212,7 @@ public class BattleTests : System.IDisposable
 		Assert.Contains("[android] achieve 1", android.ToString());
 		Assert.Contains("[android] score " + game.GameScore, android.ToString());
 
+		Host.Objects("Result/Child/next").First().SendMessage("OnClick", null);
 		Play.Run("tap next", "wait 0.1");
 		Assert.Equal("2", Play.Text("Intro/StageNum"));
 		Play.Run("key Escape", "key Escape", "tap StageBtn2");
@@ -245,8 +253,12 @@ public class BattleTests : System.IDisposable
 
 		Transform vs = Host.Objects("VS").First().transform;
 		float y = vs.position.y;
+		GameObject turned = new GameObject("turned");
+		turned.transform.rotation = Quaternion.Euler(0, 180, 0);
+		turned.AddComponent<Shaker>();
 		Play.Run("wait 0.5");
 		Assert.True(vs.position.y < y);
+		Assert.True((turned.transform.rotation * Vector3.forward).z < -0.99f);
 		Battle(Planted);
 		Play.Run("wait 1.5", "swap 2 3 2 4", "wait 0.6");
 		GameObject[] explosions = Host.Objects("EffectArea/explosion").ToArray();
