@@ -24,7 +24,7 @@ public class Result : MonoBehaviour {
 		besttext.SetActive(false);
 		// Best score read before any save below, so the comparison on the same stage uses the old
 		// record.
-		int max = (int)PlayerPrefs.GetInt("HighScore_"+GameManager.Instance().CurrentStage, 0);
+		int max = PlayerPrefs.GetInt("HighScore_"+GameManager.Instance().CurrentStage, 0);
 		highscore.transform.GetComponent<UILabel>().text = max.ToString("#,##0");
 		if(GameManager.Instance().userWin){
 			wintext.SetActive(true);
@@ -38,9 +38,8 @@ public class Result : MonoBehaviour {
 			}
 			again.SetActive(false);
 			
-			int oldstar = (int)PlayerPrefs.GetInt("Star_"+GameManager.Instance().CurrentStage, 0);
-			// Integer HP is cast to float; without it the ratio would truncate to 0 or 1.
-			float hp_rate = (float)gameScript.pcControl.HP/(float)gameScript.pcControl.MaxHP;
+			int oldstar = PlayerPrefs.GetInt("Star_"+GameManager.Instance().CurrentStage, 0);
+			float hp_rate = gameScript.pcControl.HP/gameScript.pcControl.MaxHP;
 			int star=1;
 			// Ratio above 0.7 gives 3 stars, above 0.4 gives 2, anything else 1. Example: 50 of
 			// 100 HP gives 0.5, so 2 stars.
@@ -76,7 +75,7 @@ public class Result : MonoBehaviour {
 			currentscore.GetComponent<IncreasingNum>().SetNum(score_get);
 
 			// Integer division drops the remainder: 5,000 / 150 gives 33 gold.
-			int gold_get = (int)(score_get/150);
+			int gold_get = score_get/150;
 			GameManager.Instance().goldCount += gold_get;
 			PlayerPrefs.SetInt("goldCount", GameManager.Instance().goldCount);
 			getgold.text = "0";

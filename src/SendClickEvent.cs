@@ -23,7 +23,7 @@ public class SendClickEvent : MonoBehaviour {
 	{
 		if(IsButton){
 			mNguiSprite = GetComponent<UI2DSprite>();
-			(transform).gameObject.AddComponent<BoxCollider>();
+			transform.gameObject.AddComponent<BoxCollider>();
 			mNguiSprite.autoResizeBoxCollider = true;
 	        mNguiSprite.ResizeCollider();
 			// Black sprite colour is the resting state; pressing tweens it to grey 0.3.

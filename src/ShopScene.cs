@@ -546,7 +546,7 @@ public class ShopScene:MonoBehaviour
 		yield return new WaitForSeconds (delayTime);
 		g.SetActive (true);
 		g.transform.localScale = new Vector3 (50, 50, 1);
-		HOTween.To(g.transform, .5f, new TweenParms().Prop("localScale", (object) new Vector3(100, 100, 1)).Ease(EaseType.EaseOutElastic));
+		HOTween.To(g.transform, .5f, new TweenParms().Prop("localScale", new Vector3(100, 100, 1)).Ease(EaseType.EaseOutElastic));
 	}
 	public void InActiveParent(GameObject obj){
 		obj.transform.parent.gameObject.SetActive (false);
