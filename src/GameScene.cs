@@ -80,8 +80,7 @@ public class GameScene : MonoBehaviour
 			for(int y = 0; y < tileHeight; y ++)
 			{
 				MatchItem tile = FindTile(new TilePoint(x, y));
-				int tmp = cells[x,y].cellType;
-				Sprite sprite = sprites[tmp - 1];
+				Sprite sprite = sprites[cells[x,y].cellType - 1];
 
 				tile.itemRenderer.sprite = tile.oulineRenderer.sprite = sprite;
 				tile.itemRenderer.enabled = true;
@@ -391,8 +390,7 @@ public class GameScene : MonoBehaviour
 				// tween runs.
 				tile.transform.localPosition = new Vector3(x * cellWidth, (y - (emptyY + 1)) * -cellHeight, 0);
 				tile.cell.SetRandomTile();
-				Sprite tmp = sprites[tile.cell.cellType - 1];
-				Sprite sprite = tile.oulineRenderer.sprite = tile.itemRenderer.sprite = tmp;
+				tile.oulineRenderer.sprite = tile.itemRenderer.sprite = sprites[tile.cell.cellType - 1];
 			}
 		}
 		// Every tile is tweened to the place given by its logical point, so tiles that did not
@@ -731,7 +729,7 @@ public class GameScene : MonoBehaviour
 			GameManager.Instance().Effect_sound("Sounds/blockbreak");
 			// For example, a plain 3-match gives 100 * (int)3.375 = 300, and 4 tiles give 100 * 5
 			// = 500.
-			int tScore = cellScale * (int)Mathf.Pow(1.5f, matchcount);
+			int tScore = 100 * (int)Mathf.Pow(1.5f, matchcount);
 			GameObject Score = Instantiate(scorePrefab) as GameObject;
 
 			Score.transform.parent = effectArea;			
@@ -1026,13 +1024,12 @@ public class GameScene : MonoBehaviour
 		{
 			for(int j = 0; j < tileHeight; j ++)
 			{
-				int tmp = cells[i,j].cellType;
-				Sprite sprite = sprites[tmp - 1];
+				Sprite sprite = sprites[cells[i,j].cellType - 1];
 
 				GameObject newItem = Instantiate(matchItemPrefab) as GameObject;
 				newItem.name = "match";
 				newItem.transform.parent = grid.transform;
-				newItem.transform.localScale = new Vector3(100f, 100f, 1f);
+				newItem.transform.localScale = new Vector3(cellScale, cellScale, 1f);
 				newItem.transform.localPosition = new Vector3(i * cellWidth, j * -cellHeight);
 				MatchItem item = newItem.GetComponent<MatchItem>();
 
