@@ -142,23 +142,23 @@ public class GameManager : MonoBehaviour {
 		if (msgs[0] == "BILLING")
 		{
 
-			GameObject shopginug = GameObject.Find ("Shop_Popup");
+			GameObject shopPopup = GameObject.Find ("Shop_Popup");
 			GameObject Waiting = GameObject.Find ("Waiting");
 			if(msgs[1] !="error" && Waiting!=null)
 			{
-				if(shopginug !=null)
+				if(shopPopup !=null)
 				{
 					ShopScene shopscene = GameObject.Find ("ShopScene").GetComponent<ShopScene>();
 					rubyCount += shopscene.getrubycount(msgs[1]);
 					PlayerPrefs.SetInt("rubyCount", rubyCount);
 
-					shopginug.transform.Find ("Child/Ruby").GetComponent<IncreasingNum>().SetNum ( GameManager.Instance().rubyCount);
+					shopPopup.transform.Find ("Child/Ruby").GetComponent<IncreasingNum>().SetNum ( GameManager.Instance().rubyCount);
 				}
 			}else {
 				Debug.Log("BILLING error");			}
-			if(shopginug !=null)
+			if(shopPopup !=null)
 			{
-				shopginug.transform.Find ("Waiting").gameObject.SetActive(false);
+				shopPopup.transform.Find ("Waiting").gameObject.SetActive(false);
 			}
 		}
 		
